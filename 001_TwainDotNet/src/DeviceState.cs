@@ -13,5 +13,10 @@ namespace TwainDotNet
         Scanning = 2,
         Initialized = 3,
         Offline = 4,
+        Connected = 5,
+        Error = 6,
+        Scan = 7,
+        Ready = 8,
+        NotReady = 9,
     }
 }
