@@ -1,6 +1,7 @@
 using System;
 using System.ServiceModel;
 using AllaTor;
+using EBInstaller;
 using PelviLin;
 
 namespace Examples
@@ -15,8 +16,10 @@ namespace Examples
             {
                 case "activation":
                     return Activation();
+                case "trial":
+                    return Trial();
                 default:
-                    Console.WriteLine("usage: Examples.exe activation");
+                    Console.WriteLine("usage: Examples.exe activation | trial");
                     return 2;
             }
         }
@@ -48,6 +51,28 @@ namespace Examples
                 host.Close();
                 Console.WriteLine("Host closed");
             }
+        }
+    
+        /// <summary>Asks the licence server for the trial days left and shows the trial dialog.</summary>
+        static int Trial()
+        {
+            using (var session = new InstallationSession(EBInterfaces.Database))
+            {
+                Console.WriteLine("Device ID: " + session.DeviceID);
+                int? daysLeft = null;
+                try
+                {
+                    daysLeft = session.GetTrialDaysLeft();
+                    Console.WriteLine("Trial days left: " + daysLeft);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("GetTrialDaysLeft failed: " + ex.GetType().Name + ": " + ex.Message);
+                }
+                var result = FormTrial.ShowForm("Software Activation", session, new Version(1, 0, 0), daysLeft);
+                Console.WriteLine("FormTrial: " + result);
+            }
+            return 0;
         }
     }
 }

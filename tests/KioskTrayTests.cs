@@ -109,6 +109,13 @@ namespace Tests
             {
                 KioskGlobals.isClosing = false;
                 form.Dispose();
+                // Application.Exit posted a quit to this thread; a throwaway dialog takes it, so
+                // later tests' dialogs run their own loops.
+                using (var drain = new Form())
+                {
+                    drain.Shown += (s, e) => drain.Close();
+                    drain.ShowDialog();
+                }
             }
         }
 
