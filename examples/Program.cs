@@ -1,8 +1,12 @@
 using System;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
 using System.ServiceModel;
 using AllaTor;
 using EBInstaller;
 using PelviLin;
+using PrintingLabels;
 
 namespace Examples
 {
@@ -18,8 +22,10 @@ namespace Examples
                     return Activation();
                 case "trial":
                     return Trial();
+                case "label":
+                    return Label(args);
                 default:
-                    Console.WriteLine("usage: Examples.exe activation | trial");
+                    Console.WriteLine("usage: Examples.exe activation | trial | label TEMPLATE PRINTER [name=value ...]");
                     return 2;
             }
         }
@@ -73,6 +79,39 @@ namespace Examples
                 Console.WriteLine("FormTrial: " + result);
             }
             return 0;
+        }
+    
+        /// <summary>Fills a label template, writes its PNG beside it and prints it.</summary>
+        static int Label(string[] args)
+        {
+            if (args.Length < 3)
+            {
+                Console.WriteLine("usage: Examples.exe label TEMPLATE PRINTER [name=value ...]");
+                return 2;
+            }
+            using (var label = new PrintingLabel { TemplateFileName = args[1] })
+            {
+                Console.WriteLine("Objects: " + string.Join(", ", label.ObjectNames));
+                foreach (var pair in args.Skip(3).Select(a => a.Split(new[] { '=' }, 2)).Where(p => p.Length == 2))
+                    label.SetObjectValue(pair[0], pair[1]);
+
+                var png = Path.ChangeExtension(args[1], ".png");
+                using (var image = label.RenderToPngImage())
+                    image.Save(png, ImageFormat.Png);
+                Console.WriteLine("Rendered " + png);
+                Console.WriteLine("Printers: " + string.Join(", ", PrintingLabel.GetPrinterNames()));
+                try
+                {
+                    label.Print(args[2]);
+                    Console.WriteLine("Printed on " + args[2]);
+                    return 0;
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
+                    return 1;
+                }
+            }
         }
     }
 }
