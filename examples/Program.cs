@@ -7,6 +7,7 @@ using AllaTor;
 using EBInstaller;
 using PelviLin;
 using PrintingLabels;
+using SignaturePlus;
 
 namespace Examples
 {
@@ -24,8 +25,10 @@ namespace Examples
                     return Trial();
                 case "label":
                     return Label(args);
+                case "signature":
+                    return Signature(args.Length > 1 ? args[1] : "signature.jpg");
                 default:
-                    Console.WriteLine("usage: Examples.exe activation | trial | label TEMPLATE PRINTER [name=value ...]");
+                    Console.WriteLine("usage: Examples.exe activation | trial | label TEMPLATE PRINTER [name=value ...] | signature [OUT.jpg]");
                     return 2;
             }
         }
@@ -112,6 +115,44 @@ namespace Examples
                     return 1;
                 }
             }
+        }
+    
+        /// <summary>
+        /// A signature pad: Accept writes the JPEG to the file; a file that is already there is
+        /// shown as the stored signature.
+        /// </summary>
+        static int Signature(string file)
+        {
+            var form = new System.Windows.Forms.Form { Text = "Signature", ClientSize = new System.Drawing.Size(360, 200) };
+            var pad = new InkSignature { Dock = System.Windows.Forms.DockStyle.Fill };
+            pad.SetButtonStyle(new System.Drawing.Font("Tahoma", 8.25f, System.Drawing.FontStyle.Bold), System.Drawing.Color.SteelBlue, System.Drawing.Color.White);
+            form.Controls.Add(pad);
+            if (File.Exists(file))
+            {
+                pad.SetSignature(File.ReadAllBytes(file));
+                Console.WriteLine("Loaded " + file);
+            }
+            var accept = FindButton(pad, "Accept");
+            accept.Click += (s, e) =>
+            {
+                File.WriteAllBytes(file, pad.SignatureImage());
+                Console.WriteLine("Saved " + file);
+            };
+            pad.ResetSignature += (s, e) => Console.WriteLine("Signature reset");
+            System.Windows.Forms.Application.Run(form);
+            return 0;
+        }
+
+        static System.Windows.Forms.Button FindButton(System.Windows.Forms.Control parent, string text)
+        {
+            foreach (System.Windows.Forms.Control child in parent.Controls)
+            {
+                var found = child as System.Windows.Forms.Button;
+                if (found != null && found.Text == text) return found;
+                found = FindButton(child, text);
+                if (found != null) return found;
+            }
+            return null;
         }
     }
 }
