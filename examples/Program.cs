@@ -7,6 +7,7 @@ using AllaTor;
 using EBInstaller;
 using PelviLin;
 using PrintingLabels;
+using RelayFormApp;
 using SignaturePlus;
 
 namespace Examples
@@ -25,10 +26,12 @@ namespace Examples
                     return Trial();
                 case "label":
                     return Label(args);
+                case "relay":
+                    return Relay(args);
                 case "signature":
                     return Signature(args.Length > 1 ? args[1] : "signature.jpg");
                 default:
-                    Console.WriteLine("usage: Examples.exe activation | trial | label TEMPLATE PRINTER [name=value ...] | signature [OUT.jpg]");
+                    Console.WriteLine("usage: Examples.exe activation | trial | label TEMPLATE PRINTER [name=value ...] | signature [OUT.jpg] | relay PORT");
                     return 2;
             }
         }
@@ -153,6 +156,30 @@ namespace Examples
                 if (found != null) return found;
             }
             return null;
+        }
+    
+        /// <summary>
+        /// The relay-board manager with two boards on this machine: one at PORT (start
+        /// stubs/RelayBoard there) and one at PORT+1 that nothing answers.
+        /// </summary>
+        static int Relay(string[] args)
+        {
+            int port;
+            if (args.Length < 2 || !int.TryParse(args[1], out port))
+            {
+                Console.WriteLine("usage: Examples.exe relay PORT");
+                return 2;
+            }
+            var dialog = new frmRelay { ActiveDeviceSys = 1 };
+            dialog.RelaySettings.Add(new IOTDevice { IOTDeviceSys = 1, IOTDeviceName = "Front door", IpAddress = "127.0.0.1", Port = port.ToString() });
+            dialog.RelaySettings.Add(new IOTDevice { IOTDeviceSys = 2, IOTDeviceName = "Back door", IpAddress = "127.0.0.1", Port = (port + 1).ToString() });
+            var result = dialog.ShowDialog();
+            Console.WriteLine("Result: " + result);
+            var r = dialog.SelectedRelay;
+            Console.WriteLine(string.Format("SelectedRelay: {0} {1}:{2} terminal {3}", r.IOTDeviceName, r.IpAddress, r.Port, r.Terminal));
+            foreach (var d in dialog.DeleteRelays)
+                Console.WriteLine("Deleted: " + d.IOTDeviceName);
+            return 0;
         }
     }
 }

@@ -1,7 +1,6 @@
 using HelperLibrary;
 using HelperLibrary.Keyboard;
 using Newtonsoft.Json;
-using RelayFormApp.Classes;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
