@@ -24,9 +24,6 @@ namespace Tests
             public void ActivateAppCallback(string appId) => AppIds.Add(appId);
         }
 
-        private static T Field<T>(object target, string name) =>
-            (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-
         private static List<string> Traced(Action action)
         {
             var listener = new RecordingListener();
@@ -43,17 +40,17 @@ namespace Tests
             Assert.False(manager.RaiseActivateAppCallback("app"));
 
             manager.Open();
-            var first = Field<ServiceHost>(manager, "appUtilityHostService");
+            var first = TestHelpers.Get<ServiceHost>(manager, "appUtilityHostService");
             Assert.Equal(CommunicationState.Opened, first.State);
             Assert.Equal("net.pipe://localhost/AppUtilityService/Tests", first.BaseAddresses[0].ToString());
             manager.Open();
-            Assert.Same(first, Field<ServiceHost>(manager, "appUtilityHostService"));
+            Assert.Same(first, TestHelpers.Get<ServiceHost>(manager, "appUtilityHostService"));
             Assert.False(manager.RaiseActivateAppCallback("app"));
 
             manager.Close();
             Assert.Equal(CommunicationState.Closed, first.State);
             manager.Open();
-            var second = Field<ServiceHost>(manager, "appUtilityHostService");
+            var second = TestHelpers.Get<ServiceHost>(manager, "appUtilityHostService");
             Assert.NotSame(first, second);
             Assert.Equal(CommunicationState.Opened, second.State);
             manager.Close();
@@ -68,7 +65,7 @@ namespace Tests
             manager.Open();
             try
             {
-                var service = Field<AppUtilityService>(manager, "appUtilityService");
+                var service = TestHelpers.Get<AppUtilityService>(manager, "appUtilityService");
                 service.ActivateApp("kiosk");
                 Assert.Equal(new[] { "kiosk" }, received.ToArray());
 

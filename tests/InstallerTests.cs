@@ -8,14 +8,12 @@ using EBInstaller;
 using HelperLibrary;
 using Microsoft.Win32;
 using Xunit;
+using static Tests.TestHelpers;
 
 namespace Tests
 {
     public class InstallerTests
     {
-        private static T Get<T>(object target, string name) =>
-            (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-
         private static InstallationSession NewSession()
         {
             InstallationSession.InstallationInfoKeyName = @"HKEY_CURRENT_USER\Software\Sytaria\InstallerTests";

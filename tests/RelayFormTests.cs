@@ -11,14 +11,12 @@ using HelperLibrary.Keyboard;
 using Microsoft.Win32;
 using RelayFormApp;
 using Xunit;
+using static Tests.TestHelpers;
 
 namespace Tests
 {
     public class RelayFormTests
     {
-        private static T Get<T>(object target, string name) =>
-            (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-
         /// <summary>Runs the form's messages until the condition holds (async handlers finish on them).</summary>
         private static bool Pump(Func<bool> condition, int milliseconds = 15000)
         {

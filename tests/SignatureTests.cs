@@ -6,14 +6,12 @@ using System.Reflection;
 using System.Windows.Forms;
 using SignaturePlus;
 using Xunit;
+using static Tests.TestHelpers;
 
 namespace Tests
 {
     public class SignatureTests
     {
-        private static T Get<T>(object target, string name) =>
-            (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-
         private static void Mouse(Control control, string method, int x, int y) =>
             typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });

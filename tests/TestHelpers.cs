@@ -14,6 +14,10 @@ namespace Tests
         /// <summary>The build configuration these tests were built in (Debug, Release).</summary>
         public static string Configuration => new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')).Parent.Name;
 
+        /// <summary>A private field of the object, as the code under test holds it.</summary>
+        public static T Get<T>(object target, string name) =>
+            (T)target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
+
         public static string NewTempFolder()
         {
             var dir = Path.Combine(Path.GetTempPath(), "kiosk-tests-" + Guid.NewGuid().ToString("N"));
