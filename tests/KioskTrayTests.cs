@@ -67,46 +67,68 @@ namespace Tests
             return card;
         }
 
+        /// <summary>The tray program as the README starts it, with the kiosk program beside it.</summary>
+        private static Process StartTray(string workingFolder)
+        {
+            var exe = Path.Combine(TestHelpers.RepoRoot, "004_KioskTray", "src", "bin", TestHelpers.Configuration, "net48", "KioskTray.exe");
+            return Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { WorkingDirectory = workingFolder, UseShellExecute = false });
+        }
+
         [Fact]
         public void Start_WritesTheLogOpensTheHostAndStartsTheMainKioskProgram()
         {
             var dir = TestHelpers.NewTempFolder();
-            var exe = Path.Combine(TestHelpers.RepoRoot, "004_KioskTray", "src", "bin", TestHelpers.Configuration, "net48", "KioskTray.exe");
-            var tray = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { WorkingDirectory = dir, UseShellExecute = false });
+            var tray = StartTray(dir);
             try
             {
                 var log = Path.Combine(dir, "KioskTraySession.log");
                 Assert.True(TestHelpers.WaitFor(() => File.Exists(log) && File.ReadAllText(log).Contains("Endpoint address:\tnet.pipe://localhost/EBKioskService")));
-                Assert.True(TestHelpers.WaitFor(() => TestHelpers.ProcessesRunning("EIOBoardKioskPC.exe").Length > 0));
+                Assert.True(TestHelpers.WaitFor(() => KioskGlobals.IsMainKioskProcessRunning));
                 Assert.False(tray.HasExited);
             }
             finally
             {
+                // The kiosk program goes while the tray, its parent, is there to reap it.
+                KioskGlobals.KillMainKioskProcess();
+                TestHelpers.WaitFor(() => !KioskGlobals.IsMainKioskProcessRunning);
                 if (!tray.HasExited) tray.Kill();
-                TestHelpers.KillAll("EIOBoardKioskPC.exe");
             }
         }
 
+        /// <summary>
+        /// The tray program's own Load starts the kiosk program; the form shown here, in the test
+        /// host, looks for it beside the host (Application.StartupPath), so it only finds it running.
+        /// </summary>
         [Fact]
         public void TrayMenu_LaunchActivatesTheKioskAndExitClosesIt()
         {
+            var tray = StartTray(TestHelpers.NewTempFolder());
             var callback = new RecordingCallback();
             var form = new TrayForm();
             try
             {
+                Assert.True(TestHelpers.WaitFor(() => KioskGlobals.IsMainKioskProcessRunning));
+                Assert.Single(Process.GetProcessesByName(KioskGlobals.MainKioskProcessName));
                 form.Show();
                 var service = (EBService)typeof(TrayForm).GetField("ebService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 typeof(EBService).GetProperty("ShCallback").SetValue(service, callback);
                 var menu = (ContextMenuStrip)typeof(TrayForm).GetField("contextMenuStrip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 
+                // No kiosk program lies beside the test host, so true means it was found running.
+                Assert.True(KioskGlobals.StartMainKioskProcess());
                 menu.Items[0].PerformClick();
+                Assert.Single(Process.GetProcessesByName(KioskGlobals.MainKioskProcessName));
                 menu.Items[1].PerformClick();
+                Assert.True(TestHelpers.WaitFor(() => !KioskGlobals.IsMainKioskProcessRunning));
 
                 Assert.Equal(new[] { "ActivateApplication", "ExitApplication" }, callback.Messages.ToArray());
                 Assert.True(KioskGlobals.IsClosing);
             }
             finally
             {
+                KioskGlobals.KillMainKioskProcess();
+                TestHelpers.WaitFor(() => !KioskGlobals.IsMainKioskProcessRunning);
+                if (!tray.HasExited) tray.Kill();
                 KioskGlobals.isClosing = false;
                 form.Dispose();
                 // Application.Exit posted a quit to this thread; a throwaway dialog takes it, so

@@ -25,29 +25,6 @@ namespace Tests
             return dir;
         }
 
-        /// <summary>
-        /// Process ids whose command line names this program. Mono reports other managed programs
-        /// as "mono-sgen", so the command line is what tells them apart.
-        /// </summary>
-        public static int[] ProcessesRunning(string exeName)
-        {
-            return Directory.GetDirectories("/proc").Select(Path.GetFileName)
-                .Where(n => n.All(char.IsDigit)).Select(int.Parse)
-                .Where(pid =>
-                {
-                    try { return File.ReadAllText("/proc/" + pid + "/cmdline").Contains(exeName); }
-                    catch (Exception) { return false; }
-                }).ToArray();
-        }
-
-        public static void KillAll(string exeName)
-        {
-            foreach (var pid in ProcessesRunning(exeName))
-            {
-                try { Process.GetProcessById(pid).Kill(); } catch (Exception) { }
-            }
-        }
-
         public static bool WaitFor(Func<bool> condition, int milliseconds = 20000)
         {
             var sw = Stopwatch.StartNew();
