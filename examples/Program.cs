@@ -132,8 +132,12 @@ namespace Examples
             form.Controls.Add(pad);
             if (File.Exists(file))
             {
-                pad.SetSignature(File.ReadAllBytes(file));
-                Console.WriteLine("Loaded " + file);
+                // InkSignature makes its ink overlay in its Load, so the stored one goes in once shown.
+                form.Shown += (s, e) =>
+                {
+                    pad.SetSignature(File.ReadAllBytes(file));
+                    Console.WriteLine("Loaded " + file);
+                };
             }
             var accept = FindButton(pad, "Accept");
             accept.Click += (s, e) =>
