@@ -145,8 +145,8 @@ namespace Tests
                 Assert.Equal(2, combo.SelectedIndex);
                 Assert.Equal("Invalid IP Address entered.", Get<TextBox>(form, "lbl_Response").Text);
 
-                // Mono's ComboBox throws while the shorter list is rebound, so the return to the
-                // placeholder is only seen on Windows.
+                // Side door is the last board: Mono's ComboBox throws while the shorter list is
+                // rebound, so the return to the placeholder is only seen on Windows.
                 Get<Button>(form, "btnDeleteRelay").PerformClick();
                 Assert.Equal("Side door", form.DeleteRelays.Single().IOTDeviceName);
                 Assert.Equal(2, form.RelaySettings.Count);
