@@ -74,6 +74,17 @@ namespace Tests
             return Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { WorkingDirectory = workingFolder, UseShellExecute = false });
         }
 
+        /// <summary>
+        /// Ends the kiosk program with the tray's own kill while the tray, its parent, is there to
+        /// reap it (Mono still finds an unreaped one by name), then the tray by its process id.
+        /// </summary>
+        private static void StopTray(Process tray)
+        {
+            KioskGlobals.KillMainKioskProcess();
+            TestHelpers.WaitFor(() => !KioskGlobals.IsMainKioskProcessRunning);
+            if (!tray.HasExited) tray.Kill();
+        }
+
         [Fact]
         public void Start_WritesTheLogOpensTheHostAndStartsTheMainKioskProgram()
         {
@@ -88,10 +99,7 @@ namespace Tests
             }
             finally
             {
-                // The kiosk program goes while the tray, its parent, is there to reap it.
-                KioskGlobals.KillMainKioskProcess();
-                TestHelpers.WaitFor(() => !KioskGlobals.IsMainKioskProcessRunning);
-                if (!tray.HasExited) tray.Kill();
+                StopTray(tray);
             }
         }
 
@@ -126,9 +134,7 @@ namespace Tests
             }
             finally
             {
-                KioskGlobals.KillMainKioskProcess();
-                TestHelpers.WaitFor(() => !KioskGlobals.IsMainKioskProcessRunning);
-                if (!tray.HasExited) tray.Kill();
+                StopTray(tray);
                 KioskGlobals.isClosing = false;
                 form.Dispose();
                 // Application.Exit posted a quit to this thread; a throwaway dialog takes it, so
