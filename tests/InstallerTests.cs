@@ -45,6 +45,11 @@ namespace Tests
             var parsed = new InstallationInfoEx(ex.ToString());
             Assert.Equal(EBInterfaces.Database, parsed.EBInterface);
             Assert.Equal("nurse", parsed.UserName);
+
+            // Without a version (too few fields): written with an empty field, copied and read back.
+            var copy = new InstallationInfoEx(new InstallationInfo("CODE|7|Clinic"));
+            Assert.Equal("CODE|7|Clinic|1|||||||0|0", copy.ToString());
+            Assert.Null(copy.EBVersion);
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace EBInstaller
                 OrganizationName = strArr[2];
             if (strArr.Length > 3)
                 IsUpgrade = Convert.ToInt32(strArr[3]) == 11;
-            if (strArr.Length > 4)
+            if (strArr.Length > 4 && !string.IsNullOrEmpty(strArr[4]))
                 EBVersion = new Version(strArr[4]);
             if (strArr.Length > 5)
                 ComputerName = strArr[5];
@@ -73,7 +73,8 @@ namespace EBInstaller
             str.Append(Separator);
             str.Append(IsUpgrade ? "11" : "1");
             str.Append(Separator);
-            str.Append(EBVersion.ToString());
+            // A missing version is written as an empty field, which Init reads back as null.
+            str.Append(EBVersion);
             str.Append(Separator);
             str.Append(ComputerName);
             str.Append(Separator);
