@@ -18,7 +18,7 @@ namespace Tests
             public override void WriteLine(string message) => Lines.Add(message);
         }
 
-        private class Callback : IAppUtilityCallbackService
+        private class Callback : ClientChannel, IAppUtilityCallbackService
         {
             public readonly List<string> AppIds = new List<string>();
             public void ActivateAppCallback(string appId) => AppIds.Add(appId);
@@ -97,6 +97,17 @@ namespace Tests
             service.Unsubscribe();
             Assert.False(service.IsSubscribed());
             Assert.False(service.RaiseActivateAppCallback("kiosk"));
+
+            // A second client replaces the first; the first one leaving keeps the second's callback.
+            var second = new Callback();
+            callback.Call(service.Subscribe);
+            second.Call(service.Subscribe);
+            callback.Call(service.Unsubscribe);
+            callback.Close();
+            Assert.True(service.RaiseActivateAppCallback("second"));
+            Assert.Equal(new[] { "second" }, second.AppIds.ToArray());
+            second.Close();
+            Assert.False(service.IsSubscribed());
         }
 
         [Fact]

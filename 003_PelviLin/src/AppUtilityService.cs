@@ -40,9 +40,10 @@ namespace PelviLin
         /// </summary>
         public bool RaiseActivateAppCallback(string appId)
         {
-            if (callback != null)
+            var current = callback;
+            if (current != null)
             {
-                callback.ActivateAppCallback(appId);
+                current.ActivateAppCallback(appId);
                 return true;
             }
             return false;
@@ -54,10 +55,11 @@ namespace PelviLin
             {
                 // Only one subscriber is kept; a later Subscribe replaces the earlier client's
                 // callback.
-                callback = OperationContext.Current.GetCallbackChannel<IAppUtilityCallbackService>();
+                var subscriber = OperationContext.Current.GetCallbackChannel<IAppUtilityCallbackService>();
+                callback = subscriber;
                 // Clearing the callback when the client channel closes stops later callbacks from
-                // targeting a dead channel.
-                OperationContext.Current.Channel.Closed += (s, e) => { Unsubscribe(); };
+                // targeting a dead channel; a later client's callback is left in place.
+                OperationContext.Current.Channel.Closed += (s, e) => { if (callback == subscriber) Unsubscribe(); };
             }
             catch (Exception ex)
             {
@@ -69,7 +71,10 @@ namespace PelviLin
         {
             try
             {
-                callback = null;
+                // A client that was replaced by a later Subscribe leaves that client's callback.
+                var context = OperationContext.Current;
+                if (context == null || callback == context.GetCallbackChannel<IAppUtilityCallbackService>())
+                    callback = null;
             }
             catch (Exception ex)
             {
