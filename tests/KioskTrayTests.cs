@@ -18,7 +18,7 @@ namespace Tests
 {
     public class KioskTrayTests
     {
-        private class RecordingCallback : IEBServiceCallback
+        private class RecordingCallback : ClientChannel, IEBServiceCallback
         {
             public readonly List<string> Messages = new List<string>();
             public readonly List<string> Errors = new List<string>();
@@ -188,6 +188,53 @@ namespace Tests
                 Assert.Empty(callback.States);
             }
             Environment.SetEnvironmentVariable("TWAIN_SOURCES_FOLDER", null);
+        }
+
+        [Fact]
+        public void ScanTimer_RunsOnAfterAPassThatFails()
+        {
+            var sources = TestHelpers.NewTempFolder();
+            Environment.SetEnvironmentVariable("TWAIN_SOURCES_FOLDER", sources);
+            var feeder = Directory.CreateDirectory(Path.Combine(sources, "Card")).FullName;
+            Card("DL12345678", "ANSI 636000 DAQ12345678").Save(Path.Combine(feeder, "card.png"));
+            ProgramSettings.IDCardScannerSourceName = "Card";
+            // The log's folder is gone, so the pass's trace lines and its error report all throw.
+            var log = new TextLogWriterTraceListener(Path.Combine(sources, "gone", "KioskTraySession.log"), "log");
+            using (var host = new Form())
+            using (var tray = new TrayForm())
+            {
+                host.CreateControl();
+                var service = new ServiceWithCallback(new RecordingCallback()) { MainForm = host };
+                service.IDCardScannerStartDevice();
+                typeof(TrayForm).GetField("ebService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tray, service);
+                var timer = TestHelpers.Get<Timer>(tray, "timerScan");
+                timer.Start();
+                Trace.Listeners.Add(log);
+                try
+                {
+                    typeof(TrayForm).GetMethod("timerScan_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tray, new object[] { timer, EventArgs.Empty });
+                }
+                catch (TargetInvocationException) { }
+                finally { Trace.Listeners.Remove(log); }
+                Assert.True(timer.Enabled);
+                timer.Stop();
+            }
+            Environment.SetEnvironmentVariable("TWAIN_SOURCES_FOLDER", null);
+        }
+
+        [Fact]
+        public void Callback_AnEarlierClientLeavingKeepsTheLaterRegistration()
+        {
+            var service = new EBService();
+            var first = new RecordingCallback();
+            var second = new RecordingCallback();
+            first.Call(service.RegisterCallback);
+            second.Call(service.RegisterCallback);
+            first.Call(service.UnregisterCallback);
+            first.Close();
+            Assert.Same(second, service.ShCallback);
+            second.Close();
+            Assert.False(service.IsCallbackRegistered());
         }
 
         [Fact]

@@ -487,13 +487,14 @@ namespace KioskTray
         {
             try
             {
-                ShCallback = OperationContext.Current.GetCallbackChannel<IEBServiceCallback>();
+                var callback = OperationContext.Current.GetCallbackChannel<IEBServiceCallback>();
+                ShCallback = callback;
 
                 // Clears the callback when the channel closes, so later sends do not target a
-                // closed channel.
+                // closed channel; a later client's callback is left in place.
                 OperationContext.Current.Channel.Closed += (s, e) =>
                 {
-                    ShCallback = null;
+                    if (ShCallback == callback) ShCallback = null;
                 };
             }
             catch (Exception ex)
@@ -506,7 +507,10 @@ namespace KioskTray
         {
             try
             {
-                ShCallback = null;
+                // A client replaced by a later RegisterCallback leaves that client's callback.
+                var context = OperationContext.Current;
+                if (context == null || ShCallback == context.GetCallbackChannel<IEBServiceCallback>())
+                    ShCallback = null;
             }
             catch (Exception ex)
             {

@@ -415,6 +415,9 @@ namespace KioskTray
                         catch (Exception) {
                            
                         }
+                        finally {
+                            p.Dispose();
+                        }
                     }
                     strBuilder.AppendLine(" Total GDI count (Windows Session): " + GdiUsage);
 

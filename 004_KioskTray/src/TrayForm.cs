@@ -34,6 +34,15 @@ namespace KioskTray
         private void TrayForm_Disposed(object sender, EventArgs e)
         {
             ebService.Dispose();
+            try
+            {
+                shHost?.Close();
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex.ToStringRecursive());
+                shHost.Abort();
+            }
             shHost = null;
         }
 
@@ -129,7 +138,7 @@ namespace KioskTray
 
         /// <summary>
         /// The timer is stopped during Scan so ticks cannot pile up; the next pass comes 5 s after
-        /// this one ends. It is not restarted if closing began meanwhile.
+        /// this one ends, even when the pass failed. It is not restarted if closing began meanwhile.
         /// </summary>
         private void timerScan_Tick(object sender, EventArgs e)
         {
@@ -146,6 +155,7 @@ namespace KioskTray
             }
             catch (Exception ex)
             {
+                if (!KioskGlobals.IsClosing) timerScan.Start();
                 Trace.WriteLine(ex.ToStringRecursive());
             }
         }
