@@ -122,6 +122,8 @@ namespace Tests
             label.Dispose();
             Assert.False(stream.CanRead);
             Assert.False(label.IsInitialized);
+            // A using block around an explicit Dispose disposes twice.
+            label.Dispose();
         }
     }
 }

@@ -316,12 +316,12 @@ namespace PrintingLabels
                 {
                     // create a new temporary stream
                     tempStream = new MemoryStream();
-                    // A new MemoryStream already starts at position 0. The stream is left at its
-                    // end after Save, and it is passed to the framework as is, without rewinding.
-                    tempStream.Position = 0;
 
                     // save in memory stream
                     value.Save(tempStream, System.Drawing.Imaging.ImageFormat.Png);
+                    // Save leaves the stream at its end; it is rewound so the framework reads the
+                    // image from its start.
+                    tempStream.Position = 0;
                 }
 
                 // Reached for a null image too, passing a null stream. Names not in the template
@@ -493,6 +493,12 @@ namespace PrintingLabels
         /// </summary>
         public void Dispose()
         {
+            // A second call finds the list already released and has nothing left to do.
+            if (disposableList == null)
+            {
+                return;
+            }
+
             // deinit
             Deinitialize();
 
@@ -505,8 +511,8 @@ namespace PrintingLabels
                 }
             }
             disposableList.Clear();
-            // Once this is null, calling SetObjectValue(Image) or Dispose again throws
-            // NullReferenceException.
+            // Once this is null, calling SetObjectValue(Image) throws NullReferenceException, and
+            // calling Dispose again returns at once.
             disposableList = null;
 
             // dispose properties
