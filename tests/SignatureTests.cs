@@ -110,6 +110,17 @@ namespace Tests
                 Assert.Contains(Get<Panel>(pad, "pnlSignature"), container.Controls.Cast<Control>());
                 Assert.Null(pad.SignatureImage());
             }
+
+            // Restored before the control's Load made its ink overlay: shown read-only once loaded.
+            var early = new InkSignature();
+            early.SetSignature(stored);
+            using (Host(early))
+            {
+                Assert.Same(stored, early.SignatureImage());
+                Assert.False(Get<Microsoft.Ink.InkOverlay>(early, "signatureInkOverlay").Enabled);
+                Assert.True(Get<Button>(early, "btnClear").Enabled);
+                Assert.False(Get<Button>(early, "btnAccept").Visible);
+            }
         }
     }
 }

@@ -167,9 +167,10 @@ namespace SignaturePlus
                 this.signatureBytes = null;
             }
             // Reset stays enabled for a completed signature even with no strokes, so a stored
-            // image loaded through SetSignature can still be cleared.
-            this.btnClear.Enabled = (this.signatureInkOverlay.Ink.Strokes.Count > 0) || this.signatureReadOnly;
-            this.btnAccept.Enabled = (this.signatureInkOverlay.Ink.Strokes.Count > 0);
+            // image loaded through SetSignature can still be cleared. Before Load has made the
+            // overlay there are no strokes.
+            this.btnClear.Enabled = (this.signatureInkOverlay?.Ink.Strokes.Count > 0) || this.signatureReadOnly;
+            this.btnAccept.Enabled = (this.signatureInkOverlay?.Ink.Strokes.Count > 0);
             this.btnAccept.Visible = !this.signatureReadOnly;
         }
 
@@ -231,13 +232,14 @@ namespace SignaturePlus
             if (this.signatureBytes == null)
             {
                 Graphics pnlGraphics = null;
+                Bitmap signatureInkBitmap = null;
 
                 try
                 {
                     // The fill leaves a one-pixel edge unpainted: a 327x154 panel is filled as
                     // 325x152 starting at (1,1).
                     Point point = new Point(1, 1);
-                    Bitmap signatureInkBitmap = new Bitmap(this.pnlSignature.Width, this.pnlSignature.Height, PixelFormat.Format32bppPArgb);
+                    signatureInkBitmap = new Bitmap(this.pnlSignature.Width, this.pnlSignature.Height, PixelFormat.Format32bppPArgb);
                     pnlGraphics = Graphics.FromImage(signatureInkBitmap);
                     Rectangle rect = new Rectangle(point.X, point.Y,
                         this.pnlSignature.Width - 2, this.pnlSignature.Height - 2);
@@ -281,6 +283,7 @@ namespace SignaturePlus
                     {
                         pnlGraphics.Dispose();
                     }
+                    signatureInkBitmap?.Dispose();
                 }
             }
             return signatureBytes;
@@ -293,7 +296,12 @@ namespace SignaturePlus
             using (MemoryStream ms = new MemoryStream(data, 0, data.Length))
             {
                 ms.Position = 0;
-                signatureImage = Image.FromStream(ms, true);
+                // GDI+ may read an image's stream for as long as the image lives, so the
+                // background is a copy that holds its own pixels once the stream is closed.
+                using (Image streamImage = Image.FromStream(ms, true))
+                {
+                    signatureImage = new Bitmap(streamImage);
+                }
             }
 
             if (signatureImage != null)
@@ -332,6 +340,11 @@ namespace SignaturePlus
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing && this.signatureInkOverlay != null)
+            {
+                this.signatureInkOverlay.Dispose();
+                this.signatureInkOverlay = null;
             }
             base.Dispose(disposing);
         }
