@@ -5,7 +5,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using HelperLibrary.Keyboard;
 using Microsoft.Win32;
@@ -58,6 +60,31 @@ namespace Tests
         private static string BoardStates(int port) =>
             new AsynchronousClient().StartClient("127.0.0.1", port, "{\"get\":\"relayStatus\"}").Resp;
 
+        /// <summary>A device that takes one connection, reads the command, then answers with the action.</summary>
+        private static int Device(Action<Socket> answer)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() =>
+            {
+                using (var socket = listener.AcceptSocket())
+                {
+                    socket.Receive(new byte[256]);
+                    answer(socket);
+                }
+                listener.Stop();
+            });
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        /// <summary>A status request through StartClient, which must end within 10 s.</summary>
+        private static RelayReturn Exchange(int port, string address = "127.0.0.1")
+        {
+            var exchange = Task.Run(() => new AsynchronousClient().StartClient(address, port, "{\"get\":\"relayStatus\"}"));
+            Assert.True(exchange.Wait(10000), "StartClient is still waiting");
+            return exchange.Result;
+        }
+
         [Fact]
         public void StatusFireAdvancedCommandAndClose_AgainstTheBoard()
         {
@@ -96,16 +123,71 @@ namespace Tests
                     Get<CheckBox>(form, "relayCondition").Checked = false;
                     Get<NumericUpDown>(form, "numRelayTerminal").Value = 4;
                     Get<Button>(form, "CloseAll").PerformClick();
-                    Assert.Equal(DialogResult.OK, form.DialogResult);
+                    Assert.True(Pump(() => form.DialogResult == DialogResult.OK));
                     Assert.Equal("Front door", form.SelectedRelay.IOTDeviceName);
                     Assert.Equal("4", form.SelectedRelay.Terminal);
-                    Assert.True(Pump(() => Enumerable.Range(1, 8).All(i => BoardStates(port).Contains("\"relay" + i + "\":\"on\""))));
+                    // The switch-all command and its status refresh finished before the dialog closed.
+                    Assert.Equal("Relay 1 On", relay1.Text);
+                    Assert.True(Enumerable.Range(1, 8).All(i => BoardStates(port).Contains("\"relay" + i + "\":\"on\"")));
                 }
             }
             finally
             {
                 board.Kill();
             }
+        }
+
+        [Fact]
+        public void RelayButton_FiresAtTheTypedAddress()
+        {
+            var port = FreePort();
+            var board = StartBoard(port);
+            try
+            {
+                // The saved device is at 127.0.0.2, where no board listens; the board's address is typed.
+                var form = new frmRelay { ActiveDeviceSys = 7 };
+                form.RelaySettings.Add(new IOTDevice { IOTDeviceSys = 7, IOTDeviceName = "Old board", IpAddress = "127.0.0.2", Port = port.ToString() });
+                using (form)
+                {
+                    form.Show();
+                    Get<TextBox>(form, "txtRelayIPAddr").Text = "127.0.0.1";
+                    var relay2 = Get<Button>(form, "Relay2");
+                    relay2.PerformClick();
+                    Assert.True(Pump(() => relay2.Text == "Relay 2 On"));
+                    Assert.Contains("\"relay2\":\"on\"", BoardStates(port));
+                }
+            }
+            finally
+            {
+                board.Kill();
+            }
+        }
+
+        [Fact]
+        public void Exchange_JoinsASegmentedReplyAndEndsOnEachFailure()
+        {
+            // The board's reply in two segments, the second after a pause.
+            var states = "{" + string.Join(",", Enumerable.Range(1, 8).Select(i => "\"relay" + i + "\":\"" + (i == 8 ? "on" : "off") + "\"")) + "}";
+            var reply = Exchange(Device(socket =>
+            {
+                socket.Send(Encoding.ASCII.GetBytes(states.Substring(0, 60)));
+                Thread.Sleep(300);
+                socket.Send(Encoding.ASCII.GetBytes(states.Substring(60)));
+            }));
+            Assert.False(reply.Error);
+            Assert.Equal("on", reply.Relay8);
+
+            // A refused connect, a connection reset while the reply is awaited, an address that isn't an IP.
+            Assert.True(Exchange(FreePort()).Error);
+            Assert.True(Exchange(Device(socket => { Thread.Sleep(300); socket.LingerState = new LingerOption(true, 0); })).Error);
+            Assert.Equal("Invalid IP Address entered.", Exchange(502, "relay.local").Resp);
+        }
+
+        [Fact]
+        public void TimeoutAfter_GivesTheFinishedTasksResult()
+        {
+            var done = new RelayReturn { Resp = "done" };
+            Assert.Same(done, NetworkComm.TimeoutAfter(Task.FromResult(done), 5000).Result);
         }
 
         [Fact]

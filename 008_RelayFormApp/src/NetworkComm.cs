@@ -37,7 +37,7 @@ namespace RelayFormApp
                 Task<RelayReturn> bgTask = Task.Run(() => client.StartClient(deviceIP, devicePort, cmd));
 
                 /* create a token for cancellation */
-                var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5));
+                using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5));
                 // The token is never handed to StartClient, so cancelling it does not stop the
                 // background call; the 8000 ms delay below is the limit that really applies.
                 var token = cts.Token;
@@ -146,7 +146,7 @@ namespace RelayFormApp
                 Task<RelayReturn> bgTask = Task.Run(() => client.StartClient(deviceIP, devicePort, cmd));
 
                 /* create a token for cancellation */
-                var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5));
+                using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5));
                 var token = cts.Token;
 
                 /* if it's the same as bgTask, then we completed before we timed out */
@@ -172,8 +172,8 @@ namespace RelayFormApp
         }
 
         /// <summary>
-        /// Returns a RelayReturn only when the timeout wins; when the task finishes first, its own
-        /// exception is rethrown, or a TimeoutException follows.
+        /// When the task finishes first, its own exception is rethrown, or its RelayReturn (a blank
+        /// one for a task without a result) comes back; when the timeout wins, an error result.
         /// </summary>
         public static async Task<RelayReturn> TimeoutAfter(Task task, int millisecondsTimeout)
         {
@@ -185,7 +185,7 @@ namespace RelayFormApp
             {
                 return new RelayReturn { Error = true, Resp = "Network Timeout. Check the logs."};
             }
-            throw new TimeoutException();
+            return (task as Task<RelayReturn>)?.Result ?? new RelayReturn();
         }
 
         /// <summary>

@@ -36,8 +36,8 @@ namespace RelayFormApp
     }
 
     /// <summary>
-    /// Holds the state for one asynchronous receive; the 256-byte buffer is filled only once, so a
-    /// reply longer than that is cut short.
+    /// Holds the state for one reply; the 256-byte buffer is filled again for each segment until
+    /// the reply's JSON is complete.
     /// </summary>
     public class StateObject
     {
@@ -61,12 +61,15 @@ namespace RelayFormApp
 
         /// <summary>
         /// Pings, connects, sends one message and reads one reply, blocking on each step in turn.
-        /// IPAddress.Parse throws before the try if the address is not a literal IP.
+        /// An address that is not a literal IP gives an error result without any network call.
         /// </summary>
         public RelayReturn StartClient(string relayAddress, Int32 port, string message)
         {
+            if (!IPAddress.TryParse(relayAddress, out IPAddress relayIPAddress))
+                return new RelayReturn { Error = true, Resp = "Invalid IP Address entered." };
+
             // Establish the remote endpoint for the socket.
-            IPEndPoint remoteEP = new IPEndPoint(IPAddress.Parse(relayAddress), port);
+            IPEndPoint remoteEP = new IPEndPoint(relayIPAddress, port);
 
             // Create a TCP/IP socket.  
             Socket client = new Socket(remoteEP.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
@@ -85,23 +88,24 @@ namespace RelayFormApp
 
                         // Connect to the remote endpoint.
                         client.BeginConnect(remoteEP, new AsyncCallback(ConnectCallback), client);
-                        // There is no timeout on this wait; if the connect fails, ConnectCallback
-                        // closes the event, and a wait on a closed handle throws, which the catch
-                        // below turns into an error result.
+                        // There is no timeout on this wait; ConnectCallback sets the event whether
+                        // or not the connect succeeds, and a failed connect leaves the socket
+                        // unconnected.
                         connectDone.WaitOne();
 
 
                     // Send test data to the remote device. 
-                    if (client != null)
+                    if (client != null && client.Connected)
                     {
-                        // client is never set to null earlier in this method, so the null checks
-                        // always pass.
+                        // client is never set to null earlier in this method; a socket left
+                        // unconnected by a failed connect or send skips the exchange, and the
+                        // empty reply below is reported as an error.
                         Send(client, message);
                         sendDone.WaitOne();
                     };
 
                     // Receive the response from the remote device.  
-                    if (client != null)
+                    if (client != null && client.Connected)
                     {
                         Receive(client);
                         receiveDone.WaitOne();
@@ -158,8 +162,8 @@ namespace RelayFormApp
         }
 
         /// <summary>
-        /// Runs on an I/O thread. When the connect fails, it closes the events instead of setting
-        /// them, so the waiting thread fails rather than blocking forever.
+        /// Runs on an I/O thread. When the connect fails, it still sets connectDone, so the waiting
+        /// thread goes on, finds the socket unconnected and returns an error result.
         /// </summary>
         public void ConnectCallback(IAsyncResult ar)
         {
@@ -180,7 +184,7 @@ namespace RelayFormApp
             catch (SocketException se)
             {
                 if (connectDone != null)
-                    connectDone.Close();
+                    connectDone.Set();
                 if (sendDone != null)
                     sendDone.Close();
                 if (receiveDone != null)
@@ -203,7 +207,7 @@ namespace RelayFormApp
         }
 
         /// <summary>
-        /// Starts one read only; ReceiveCallback never issues another BeginReceive.
+        /// Starts the first read; ReceiveCallback reads on while the reply's JSON is incomplete.
         /// </summary>
         public void Receive(Socket client)
         {
@@ -254,8 +258,9 @@ namespace RelayFormApp
         }
 
         /// <summary>
-        /// Takes a single chunk: it is kept only if it is longer than 10 bytes and is decoded as
-        /// ASCII, so any non-ASCII byte turns into '?'.
+        /// Collects the reply segment by segment until its braces balance or the board closes the
+        /// connection. A reply of 10 characters or fewer is not kept; the reply is decoded as ASCII,
+        /// so any non-ASCII byte turns into '?'.
         /// </summary>
         public void ReceiveCallback(IAsyncResult ar)
         {
@@ -272,10 +277,18 @@ namespace RelayFormApp
                     StateObject state = (StateObject)ar.AsyncState;
                     int bytesRead = state.workSocket.EndReceive(ar);
 
-                    if (bytesRead > 10)
+                    if (bytesRead > 0)
                     {
                         // There might be more data, so store the data received so far.  
                         state.sb.Append(Encoding.ASCII.GetString(state.buffer, 0, bytesRead));//append to end
+
+                        // A JSON reply with braces still open continues in the next segment.
+                        string received = state.sb.ToString();
+                        if (received.Count(c => c == '{') > received.Count(c => c == '}'))
+                        {
+                            state.workSocket.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReceiveCallback), state);
+                            return;
+                        }
                     }
 
                     if (state.sb.Length > 10)
@@ -296,8 +309,10 @@ namespace RelayFormApp
                     connectDone.Close();
                 if (sendDone != null)
                     sendDone.Close();
-                if (receiveDone != null)
-                    receiveDone.Close();
+                // Set, so StartClient stops waiting and reports no reply; a callback that comes
+                // after StartClient has ended finds the event closed.
+                if (receiveDone != null && !receiveDone.SafeWaitHandle.IsClosed)
+                    receiveDone.Set();
                 string message = WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString()).Resp;
             }
             catch (Exception ex)
@@ -369,14 +384,16 @@ namespace RelayFormApp
             {
                 if (connectDone != null)
                     connectDone.Close();
+                // Set, so StartClient stops waiting for a send that failed.
                 if (sendDone != null)
-                    sendDone.Close();
+                    sendDone.Set();
                 if (receiveDone != null)
                     receiveDone.Close();
                 string message = WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString()).Resp;
             }
             catch (Exception ex)
             {
+                sendDone.Set();
                 string message = WriteLogFile.WriteLog("There was an error attempting a SendCallback to the device at the given address. " + response + " \r\n " + ex.StackTrace.ToString()).Resp;
             }
         }
@@ -446,10 +463,13 @@ namespace RelayFormApp
         /// </summary>
         public IOTDevice SetDevices(IOTDevice frmSettings)
         {
-            if (Registry.CurrentUser.OpenSubKey("SOFTWARE\\Sytaria\\EIOBoardKiosk\\Relay") == null)
+            using (RegistryKey relayKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Sytaria\\EIOBoardKiosk\\Relay"))
             {
-                Registry.CurrentUser.CreateSubKey("SOFTWARE\\Sytaria\\EIOBoardKiosk\\Relay");
-                Console.WriteLine("CreateSubKey: Relay");
+                if (relayKey == null)
+                {
+                    Registry.CurrentUser.CreateSubKey("SOFTWARE\\Sytaria\\EIOBoardKiosk\\Relay");
+                    Console.WriteLine("CreateSubKey: Relay");
+                }
             }
 
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Sytaria\\EIOBoardKiosk\\Relay", true))
@@ -470,8 +490,7 @@ namespace RelayFormApp
         }
 
         /// <summary>
-        /// Returns an empty string when the key is missing; if the key exists but the value does
-        /// not, GetValue returns null and ToString throws.
+        /// Returns an empty string when the key or the value is missing.
         /// </summary>
         private static string ReadSubKeyValue(string key, bool relayHive)
         {
@@ -486,7 +505,7 @@ namespace RelayFormApp
             RegistryKey rk = Registry.CurrentUser.OpenSubKey(subKey);
             if (rk != null)
             {
-                value = rk.GetValue(key).ToString();
+                value = Convert.ToString(rk.GetValue(key));
                 rk.Close();
             }
                 

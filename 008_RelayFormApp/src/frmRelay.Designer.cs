@@ -81,7 +81,7 @@ namespace RelayFormApp
             resources.ApplyResources(this.numPrtNumber, "numPrtNumber");
             this.numPrtNumber.Cursor = System.Windows.Forms.Cursors.IBeam;
             this.numPrtNumber.Maximum = new decimal(new int[] {
-            90000,
+            65535,
             0,
             0,
             0});

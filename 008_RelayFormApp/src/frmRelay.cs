@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 namespace RelayFormApp
@@ -31,8 +32,9 @@ namespace RelayFormApp
         public int ActiveDeviceSys { get; set; }
         private Control FocusedItem { get; set; }
         /// <summary>
-        /// Relay and command buttons send to this address, not to the text box. It changes only
-        /// when a status check runs or when a device whose address parses is selected.
+        /// The address the relay and command buttons send to: the text box's address, taken when
+        /// a status check, relay button or command runs, or a device whose address parses is
+        /// selected. The switch-all command on leaving goes to the last one taken.
         /// </summary>
         private string SelectedIpAddress;
         /// <summary>
@@ -76,8 +78,8 @@ namespace RelayFormApp
             lbl_Response.Text = "Checking Relay Status...\r\n\r\n Refer to the log file for more information. \r\n%localappdata%\\Temp\\RelayModuleDeviceManager.log\r\n";
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
-                // From here on the relay buttons address what was typed, even if it differs from
-                // the selected device.
+                // Like the relay buttons, the status check addresses what was typed, even if it
+                // differs from the selected device.
                 SelectedIpAddress = txtRelayIPAddr.Text;
                 RelayReturn relayReturn = SetRelayModuleStatus(await networkComm.StatusCheckAsync(txtRelayIPAddr.Text, (int)numPrtNumber.Value));
                 if (relayReturn != null)
@@ -103,6 +105,7 @@ namespace RelayFormApp
             lbl_Response.Text = " Relay 1 \r\nWaiting for a Response";
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
+                SelectedIpAddress = txtRelayIPAddr.Text;
                 // The button's Name ("Relay1") is passed as the relay identifier, and
                 // SetRelayModuleStatus cuts the label from the same Name, so renaming the control
                 // changes both. The status check afterwards refreshes all eight buttons, not just
@@ -126,6 +129,7 @@ namespace RelayFormApp
             lbl_Response.Text = " Relay 2 \r\nWaiting for a Response";
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
+                SelectedIpAddress = txtRelayIPAddr.Text;
                 RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay2.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
@@ -146,6 +150,7 @@ namespace RelayFormApp
             lbl_Response.Text = " Relay 3 \r\nWaiting for a Response";
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
+                SelectedIpAddress = txtRelayIPAddr.Text;
                 RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay3.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
@@ -165,6 +170,7 @@ namespace RelayFormApp
             lbl_Response.Text = " Relay 4 \r\nWaiting for a Response";
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
+                SelectedIpAddress = txtRelayIPAddr.Text;
                 RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay4.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
@@ -184,6 +190,7 @@ namespace RelayFormApp
             lbl_Response.Text = " Relay 5 \r\nWaiting for a Response";
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
+                SelectedIpAddress = txtRelayIPAddr.Text;
                 RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay5.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
@@ -203,6 +210,7 @@ namespace RelayFormApp
             lbl_Response.Text = " Relay 6 \r\nWaiting for a Response";
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
+                SelectedIpAddress = txtRelayIPAddr.Text;
                 RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay6.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
@@ -222,6 +230,7 @@ namespace RelayFormApp
             lbl_Response.Text = " Relay 7 \r\nWaiting for a Response";
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
+                SelectedIpAddress = txtRelayIPAddr.Text;
                 RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay7.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
@@ -241,6 +250,7 @@ namespace RelayFormApp
             lbl_Response.Text = " Relay 8 \r\nWaiting for a Response";
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
+                SelectedIpAddress = txtRelayIPAddr.Text;
                 RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay8.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
@@ -253,11 +263,20 @@ namespace RelayFormApp
             Cursor.Current = Cursors.Default;
         }
 
-        private void CloseAll_Click(object sender, EventArgs e)
+        private async void CloseAll_Click(object sender, EventArgs e)
         {
             if (AreRelaysOpen)
             {
-                CloseRelays();
+                // Awaited, so the command and the status refresh finish on the open dialog; a
+                // failure is logged and the dialog still closes.
+                try
+                {
+                    await CloseRelays();
+                }
+                catch (Exception ex)
+                {
+                    WriteLogFile.WriteLog(ex.ToString());
+                }
             }
             // DialogResult is OK whether or not a device is chosen. With the placeholder selected,
             // SelectedRelay keeps its empty default.
@@ -271,7 +290,7 @@ namespace RelayFormApp
             Close();
         }
 
-       private async void CloseRelays()
+       private async Task CloseRelays()
         {
             Cursor.Current = Cursors.AppStarting;
             lbl_Response.Text = "Relay Closed All Endpoints.";
@@ -343,6 +362,7 @@ namespace RelayFormApp
         {
              // The text is sent unchanged. A reply that carries relay states also refreshes the
              // eight buttons.
+             SelectedIpAddress = txtRelayIPAddr.Text;
              SetRelayModuleStatus( await networkComm.FireCmd(SelectedIpAddress, (int)numPrtNumber.Value, advCmd.Text));
         }
 
@@ -445,7 +465,7 @@ namespace RelayFormApp
                     txtRelayIPAddr.Text = SelectedRelayModule.IpAddress;
                     int port;
                     // A missing or non-numeric port shows as 0. A value above the control's
-                    // maximum of 90000 throws on assignment and is only logged, which leaves the
+                    // maximum of 65535 throws on assignment and is only logged, which leaves the
                     // fields partly filled.
                     if (int.TryParse(SelectedRelayModule.Port, out port))
                     {
@@ -491,11 +511,10 @@ namespace RelayFormApp
                 cmbDeviceIP.DataSource = null;
 
                 //Current Relay Update It
-                if (relay.IOTDeviceSys > 0)
+                if (relay.IOTDeviceSys >= 0)
                 {
-                    // Only entries with IOTDeviceSys above zero are edited in place. The
-                    // placeholder (-1) and entries added in this session (0) lead to a new entry
-                    // instead.
+                    // Loaded entries and entries added in this session (0) are edited in place;
+                    // only the placeholder (-1) leads to a new entry.
                     relay.IOTDeviceName= txtRelayName.Text;
                     relay.IpAddress = txtRelayIPAddr.Text;
                     relay.Port = numPrtNumber.Value.ToString();
