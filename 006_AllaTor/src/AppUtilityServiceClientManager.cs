@@ -26,6 +26,9 @@ namespace AllaTor
                     appUtilityServiceClient.State == CommunicationState.Closed ||
                     appUtilityServiceClient.State == CommunicationState.Closing)
                 {
+                    // A faulted client still holds its channel until it is aborted.
+                    appUtilityServiceClient?.Abort();
+
                     // The callback context wraps this instance, so service callbacks arrive at
                     // ActivateAppCallback; AppUtilityInstanceContext is not used here.
                     var context = new InstanceContext(this);
@@ -33,9 +36,17 @@ namespace AllaTor
                     var client = new AppUtilityServiceClient(context, "NetNamedPipeBinding_IAppUtilityService");
 
                     Trace.WriteLine($"AppUtilityServiceClientManager Endpoint Address:\t{client.Endpoint.Address}{Environment.NewLine}Binding: {client.Endpoint.Binding}{Environment.NewLine}Contract: {client.Endpoint.Contract}{Environment.NewLine}");
-                    // Subscribe runs before the field is set; if it throws, the field keeps its
-                    // old value and the next access tries again.
-                    client.Subscribe();
+                    // Subscribe runs before the field is set; if it throws, the new client is
+                    // aborted, the field keeps its old value and the next access tries again.
+                    try
+                    {
+                        client.Subscribe();
+                    }
+                    catch
+                    {
+                        client.Abort();
+                        throw;
+                    }
                     appUtilityServiceClient = client;
                 }
                 return appUtilityServiceClient;
@@ -64,9 +75,17 @@ namespace AllaTor
             if (appUtilityServiceClient != null)
             {
                 // Unsubscribe is a terminating operation, so it must come before Close ends the
-                // session.
-                appUtilityServiceClient.Unsubscribe();
-                appUtilityServiceClient.Close();
+                // session. A channel whose service has gone fails both; it is then aborted.
+                try
+                {
+                    appUtilityServiceClient.Unsubscribe();
+                    appUtilityServiceClient.Close();
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine(ex);
+                    appUtilityServiceClient.Abort();
+                }
                 appUtilityServiceClient = null;
             }
         }
