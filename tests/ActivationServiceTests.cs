@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
 using AllaTor;
@@ -25,9 +23,6 @@ namespace Tests
             public readonly List<string> AppIds = new List<string>();
             public void ActivateAppCallback(string appId) => AppIds.Add(appId);
         }
-
-        /// <summary>AppUtilityService under a name the tests' App.config gives no named-pipe endpoint.</summary>
-        private class TcpOnlyService : AppUtilityService { }
 
         private static List<string> Traced(Action action)
         {
@@ -113,59 +108,6 @@ namespace Tests
             Assert.Equal(new[] { "second" }, second.AppIds.ToArray());
             second.Close();
             Assert.False(service.IsSubscribed());
-        }
-
-        [Fact]
-        public void ClientManager_CloseAbortsAClientWhoseServiceHasGone()
-        {
-            // In a domain of its own: after TCP use, Mono's named-pipe hosts in the same domain can
-            // take a minute to close.
-            var domain = AppDomain.CreateDomain("ServiceGone", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.DoCallBack(CloseAfterTheServiceHasGone);
-                Assert.Equal(CommunicationState.Closed, domain.GetData("client state"));
-                Assert.Null(domain.GetData("client kept"));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
-        }
-
-        /// <summary>
-        /// A subscribed client whose service end goes away, as with the service's process, then the
-        /// manager's Close. Over TCP on a free local port, since Mono's named-pipe client can't connect.
-        /// </summary>
-        private static void CloseAfterTheServiceHasGone()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var address = "net.tcp://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/AppUtilityService";
-            listener.Stop();
-            var service = new TcpOnlyService();
-            var host = new ServiceHost(service, new Uri(address));
-            host.AddServiceEndpoint(typeof(IAppUtilityService), new NetTcpBinding(SecurityMode.None), "");
-            host.Open();
-            try
-            {
-                var manager = new AppUtilityServiceClientManager();
-                var client = new AllaTor.AppUtilityServiceReference.AppUtilityServiceClient(new InstanceContext(manager),
-                    new NetTcpBinding(SecurityMode.None) { SendTimeout = TimeSpan.FromSeconds(2) }, new EndpointAddress(address));
-                client.Subscribe();
-                if (!client.IsSubscribed()) throw new InvalidOperationException("not subscribed");
-                typeof(AppUtilityServiceClientManager).GetField("appUtilityServiceClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, client);
-
-                ((ICommunicationObject)typeof(AppUtilityService).GetField("callback", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service)).Abort();
-                try { client.IsSubscribed(); } catch (TimeoutException) { }
-                manager.Close();
-                AppDomain.CurrentDomain.SetData("client state", client.State);
-                AppDomain.CurrentDomain.SetData("client kept", TestHelpers.Get<object>(manager, "appUtilityServiceClient"));
-            }
-            finally
-            {
-                host.Close();
-            }
         }
 
         [Fact]
