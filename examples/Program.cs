@@ -132,12 +132,8 @@ namespace Examples
             form.Controls.Add(pad);
             if (File.Exists(file))
             {
-                // InkSignature makes its ink overlay in its Load, so the stored one goes in once shown.
-                form.Shown += (s, e) =>
-                {
-                    pad.SetSignature(File.ReadAllBytes(file));
-                    Console.WriteLine("Loaded " + file);
-                };
+                pad.SetSignature(File.ReadAllBytes(file));
+                Console.WriteLine("Loaded " + file);
             }
             var accept = FindButton(pad, "Accept");
             accept.Click += (s, e) =>
