@@ -70,7 +70,7 @@ namespace Tests
         /// <summary>The tray program as the README starts it, with the kiosk program beside it.</summary>
         private static Process StartTray(string workingFolder)
         {
-            var exe = Path.Combine(TestHelpers.RepoRoot, "004_KioskTray", "src", "bin", TestHelpers.Configuration, "net48", "KioskTray.exe");
+            var exe = Path.Combine(TestHelpers.RepoRoot, "KioskTray", "bin", TestHelpers.Configuration, "net48", "KioskTray.exe");
             return Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { WorkingDirectory = workingFolder, UseShellExecute = false });
         }
 
