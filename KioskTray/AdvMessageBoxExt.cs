@@ -44,7 +44,7 @@ namespace KioskTray
                         return;
                     }
                     // Note: { System.AccessViolationException: Attempted to read or write protected memory. This is often an indication that other memory is corrupt }
-                    if ((Ex as AccessViolationException) != null && Ex.Message == "Attempted to read or write protected memory. This is often an indication that other memory is corrupt.") {
+                    if (Ex is AccessViolationException && Ex.Message == "Attempted to read or write protected memory. This is often an indication that other memory is corrupt.") {
                         return;
                     }
                 }
@@ -73,13 +73,13 @@ namespace KioskTray
         /// <summary>
         /// The default is true, so plain messages always show unless the caller passes false.
         /// </summary>
-        public static void Show(String Message, String Title = "Info", AdvMessageBoxIcon Icon = AdvMessageBoxIcon.Information, bool IgnoreSupressMessage = true) {
+        public static void Show(String Message, String Title = "Info", AdvMessageBoxIcon Icon = AdvMessageBoxIcon.Information, bool IgnoreSuppressMessage = true) {
             try {
                 System.Diagnostics.Trace.WriteLine(string.Format("[Handled Exception]{0}: {1}", Title, Message));
 
                 // Only an Error-icon message is suppressed, and only when the caller opts in and
                 // SuppressMessages is set.
-                if (!IgnoreSupressMessage && Icon == AdvMessageBoxIcon.Error && ProgramSettings.SuppressMessages) {
+                if (!IgnoreSuppressMessage && Icon == AdvMessageBoxIcon.Error && ProgramSettings.SuppressMessages) {
                     return;
                 }
 
@@ -105,7 +105,7 @@ namespace KioskTray
         /// A null ex gives false.
         /// </summary>
         public static bool HasTException(Exception ex, Type type) {
-            for (            Exception iEx = ex; iEx != null; iEx = iEx.InnerException) {
+            for (Exception iEx = ex; iEx != null; iEx = iEx.InnerException) {
                 Type exType = iEx.GetType();
                 Type exBaseType = exType.BaseType;
                 if (exType == type) {

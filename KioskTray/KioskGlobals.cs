@@ -403,10 +403,10 @@ namespace KioskTray
 
                             GdiUsage += result;
 
-                             // Only processes above 1000 GDI objects are listed by name, to keep
-                             // the report short; every process counts toward the total.
-                             if (result > 1000) {
-                                 strBuilder.AppendLine(string.Format(" Process: {0}, GDI count: {1}", p.ProcessName, result));
+                            // Only processes above 1000 GDI objects are listed by name, to keep
+                            // the report short; every process counts toward the total.
+                            if (result > 1000) {
+                                strBuilder.AppendLine(string.Format(" Process: {0}, GDI count: {1}", p.ProcessName, result));
                             }
 
                         }
@@ -486,8 +486,8 @@ namespace KioskTray
             }
             else {
                 // Any language other than English uses the "es-MX" resources.
-                System.Globalization.CultureInfo enUS = new System.Globalization.CultureInfo("es-MX");
-                str = global::KioskTray.Properties.Resources.ResourceManager.GetString(name, enUS);
+                System.Globalization.CultureInfo esMX = new System.Globalization.CultureInfo("es-MX");
+                str = global::KioskTray.Properties.Resources.ResourceManager.GetString(name, esMX);
             }
             return str == null ? string.Empty : str;
         }

@@ -86,10 +86,9 @@ namespace KioskTray
 
         public static ColourSetting IDCardScannerColorSetting {
             get {
-                int colorVal = -1;
                 // A stored string such as "2" is converted too, because the setter writes the
                 // value as a string.
-                colorVal = Convert.ToInt32((Convert.ToInt32(GetRegistrySettingValue("IDCardScannerColorSetting", (int)ColourSetting.GreyScale))));
+                int colorVal = Convert.ToInt32(GetRegistrySettingValue("IDCardScannerColorSetting", (int)ColourSetting.GreyScale));
                 // Negative values fall back to GreyScale. Values beyond the enum range pass
                 // through unchecked.
                 if (colorVal < 0) return ColourSetting.GreyScale;
@@ -104,7 +103,7 @@ namespace KioskTray
         public static int IDCardScannerDpi {
             get {
                 // 300 dpi is used when the value is absent.
-                return (Convert.ToInt32(GetRegistrySettingValue("IDCardScannerDpi", 300)));
+                return Convert.ToInt32(GetRegistrySettingValue("IDCardScannerDpi", 300));
             }
             set {
                 if (IDCardScannerDpi != value) {
@@ -135,7 +134,7 @@ namespace KioskTray
                 objValue = daEnc.Encrypt(Convert.ToString(objValue));
             }
             // Bools are stored as 1/0, which AdvConvert.ToBoolean reads back in the getters.
-            if ((objValue as bool?) != null) {
+            if (objValue is bool) {
                 objValue = (bool)objValue ? 1 : 0;
             }
             Registry.SetValue(EBRegistryKey, settingName, objValue);

@@ -90,7 +90,7 @@ namespace KioskTray
             Application.Exit();
         }
 
-        private void notifyIcon1_MouseDoubleClick(object sender, MouseEventArgs e)
+        private void notifyIconTray_MouseDoubleClick(object sender, MouseEventArgs e)
         {
             launchMainProcessMenuItem_Click(sender, e);
         }
