@@ -40,16 +40,15 @@ namespace RelayFormApp
                 using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5));
                 // The token is never handed to StartClient, so cancelling it does not stop the
                 // background call; the 8000 ms delay below is the limit that really applies.
-                var token = cts.Token;
 
                 /* if it's the same as bgTask, then we completed before we timed out */
                 if (await Task.WhenAny(bgTask, Task.Delay(8000)) == bgTask)
                 {
                     // Error is forced to false here, which overwrites the true that StartClient
                     // sets when the board sent back nothing.
-                    RelayReturn dc = await bgTask;
-                    dc.Error = false;
-                    return dc;
+                    RelayReturn reply = await bgTask;
+                    reply.Error = false;
+                    return reply;
 
                 }
 
@@ -147,16 +146,15 @@ namespace RelayFormApp
 
                 /* create a token for cancellation */
                 using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5));
-                var token = cts.Token;
 
                 /* if it's the same as bgTask, then we completed before we timed out */
                 if (await Task.WhenAny(bgTask, Task.Delay(8000)) == bgTask)
                 {
                     // Error is forced to false on completion, the same as in the other FireRelay
                     // overload.
-                    RelayReturn dc = await bgTask;
-                    dc.Error = false;
-                    return dc;
+                    RelayReturn reply = await bgTask;
+                    reply.Error = false;
+                    return reply;
 
                 }
 

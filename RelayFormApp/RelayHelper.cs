@@ -86,12 +86,12 @@ namespace RelayFormApp
                     WriteLogFile.WriteLog("Ping succeeded.");
 
 
-                        // Connect to the remote endpoint.
-                        client.BeginConnect(remoteEP, new AsyncCallback(ConnectCallback), client);
-                        // There is no timeout on this wait; ConnectCallback sets the event whether
-                        // or not the connect succeeds, and a failed connect leaves the socket
-                        // unconnected.
-                        connectDone.WaitOne();
+                    // Connect to the remote endpoint.
+                    client.BeginConnect(remoteEP, new AsyncCallback(ConnectCallback), client);
+                    // There is no timeout on this wait; ConnectCallback sets the event whether
+                    // or not the connect succeeds, and a failed connect leaves the socket
+                    // unconnected.
+                    connectDone.WaitOne();
 
 
                     // Send test data to the remote device. 
@@ -102,7 +102,7 @@ namespace RelayFormApp
                         // empty reply below is reported as an error.
                         Send(client, message);
                         sendDone.WaitOne();
-                    };
+                    }
 
                     // Receive the response from the remote device.  
                     if (client != null && client.Connected)
@@ -171,7 +171,7 @@ namespace RelayFormApp
 
             try
             {
-                string message = WriteLogFile.WriteLog("Start Client. ConnectCallback: Try to connect.").Resp;
+                WriteLogFile.WriteLog("Start Client. ConnectCallback: Try to connect.");
 
                 // Complete the connection.
                 client.EndConnect(ar);
@@ -192,14 +192,14 @@ namespace RelayFormApp
                 client.Close();
                 client.Dispose();
                 client = null;
-                string message = WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString()).Resp;
+                WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString());
             }
             catch (Exception ex)
             {
                 if (connectDone != null)
                     connectDone.Close();
 
-                string message = WriteLogFile.WriteLog(ex.ToString()).Resp;
+                WriteLogFile.WriteLog(ex.ToString());
                 // Rethrowing from an I/O callback is not caught by StartClient, because it runs on
                 // a different thread.
                 throw new Exception("There was an error attempting a ConnectCallback to the device at the given address. " + ex.Message, ex.InnerException);
@@ -213,7 +213,7 @@ namespace RelayFormApp
         {
             try
             {
-                string message = WriteLogFile.WriteLog("Start Client. Receive: Try to connect.").Resp;
+                WriteLogFile.WriteLog("Start Client. Receive: Try to connect.");
                  
                 if(client != null)
                 { 
@@ -237,7 +237,7 @@ namespace RelayFormApp
                     client.Dispose();
                     client = null;
                 }
-                string message = WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString()).Resp;
+                WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString());
             }
             catch (Exception ex)
             {
@@ -252,7 +252,7 @@ namespace RelayFormApp
                 client = null;
 
                 response = ex.Message;
-                string message = WriteLogFile.WriteLog(ex.ToString()).Resp;
+                WriteLogFile.WriteLog(ex.ToString());
                 throw new Exception("There was an error Receiving from the device. " + ex.Message, ex.InnerException);
             }
         }
@@ -266,9 +266,9 @@ namespace RelayFormApp
         {
             try
             {
-                string message = WriteLogFile.WriteLog("Start Client. ReceiveCallback: Try to connect.").Resp;
-                message = WriteLogFile.WriteLog("connectDone Closed status:" +  connectDone.SafeWaitHandle.IsClosed).Resp ;
-                message = WriteLogFile.WriteLog("connectDone Invalid status:" + connectDone.SafeWaitHandle.IsInvalid).Resp;
+                WriteLogFile.WriteLog("Start Client. ReceiveCallback: Try to connect.");
+                WriteLogFile.WriteLog("connectDone Closed status:" +  connectDone.SafeWaitHandle.IsClosed);
+                WriteLogFile.WriteLog("connectDone Invalid status:" + connectDone.SafeWaitHandle.IsInvalid);
 
 
                 // Retrieve the state object and the client socket from the asynchronous state object. 
@@ -313,7 +313,7 @@ namespace RelayFormApp
                 // after StartClient has ended finds the event closed.
                 if (receiveDone != null && !receiveDone.SafeWaitHandle.IsClosed)
                     receiveDone.Set();
-                string message = WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString()).Resp;
+                WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString());
             }
             catch (Exception ex)
             {
@@ -327,7 +327,7 @@ namespace RelayFormApp
                     receiveDone.Close();
 
                 response = ex.Message;
-                string message = WriteLogFile.WriteLog("There was an error Receiving a Callback to the device. " + response + " \r\n " + ex.StackTrace.ToString()).Resp;
+                WriteLogFile.WriteLog("There was an error Receiving a Callback to the device. " + response + " \r\n " + ex.StackTrace.ToString());
             }
         }
 
@@ -356,11 +356,11 @@ namespace RelayFormApp
                 client.Close();
                 client.Dispose();
                 client = null;
-                string message = WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString()).Resp;
+                WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString());
             }
             catch (Exception ex)
             {
-                string message = WriteLogFile.WriteLog("There was an error attempting a Send to the device at the given address. " + response + " \r\n " + ex.StackTrace.ToString()).Resp;
+                WriteLogFile.WriteLog("There was an error attempting a Send to the device at the given address. " + response + " \r\n " + ex.StackTrace.ToString());
             }
         }
 
@@ -368,7 +368,7 @@ namespace RelayFormApp
         {
             try
             {
-                string message = WriteLogFile.WriteLog("Start Client. SendCallback: Try to connect.").Resp;
+                WriteLogFile.WriteLog("Start Client. SendCallback: Try to connect.");
 
                 // Retrieve the socket from the state object.  
                 Socket client = (Socket)ar.AsyncState;
@@ -389,12 +389,12 @@ namespace RelayFormApp
                     sendDone.Set();
                 if (receiveDone != null)
                     receiveDone.Close();
-                string message = WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString()).Resp;
+                WriteLogFile.WriteLog("ConnectCallback: \t" + se.ToString());
             }
             catch (Exception ex)
             {
                 sendDone.Set();
-                string message = WriteLogFile.WriteLog("There was an error attempting a SendCallback to the device at the given address. " + response + " \r\n " + ex.StackTrace.ToString()).Resp;
+                WriteLogFile.WriteLog("There was an error attempting a SendCallback to the device at the given address. " + response + " \r\n " + ex.StackTrace.ToString());
             }
         }
 

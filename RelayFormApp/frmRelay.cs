@@ -110,7 +110,7 @@ namespace RelayFormApp
                 // SetRelayModuleStatus cuts the label from the same Name, so renaming the control
                 // changes both. The status check afterwards refreshes all eight buttons, not just
                 // this one.
-                RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay1.Name);
+                await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay1.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
             }
@@ -130,7 +130,7 @@ namespace RelayFormApp
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
                 SelectedIpAddress = txtRelayIPAddr.Text;
-                RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay2.Name);
+                await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay2.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
             }
@@ -151,7 +151,7 @@ namespace RelayFormApp
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
                 SelectedIpAddress = txtRelayIPAddr.Text;
-                RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay3.Name);
+                await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay3.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
             }
@@ -171,7 +171,7 @@ namespace RelayFormApp
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
                 SelectedIpAddress = txtRelayIPAddr.Text;
-                RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay4.Name);
+                await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay4.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
             }
@@ -191,7 +191,7 @@ namespace RelayFormApp
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
                 SelectedIpAddress = txtRelayIPAddr.Text;
-                RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay5.Name);
+                await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay5.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
             }
@@ -211,7 +211,7 @@ namespace RelayFormApp
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
                 SelectedIpAddress = txtRelayIPAddr.Text;
-                RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay6.Name);
+                await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay6.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
             }
@@ -231,7 +231,7 @@ namespace RelayFormApp
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
                 SelectedIpAddress = txtRelayIPAddr.Text;
-                RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay7.Name);
+                await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay7.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
             }
@@ -251,7 +251,7 @@ namespace RelayFormApp
             if (!string.IsNullOrWhiteSpace(txtRelayIPAddr.Text))
             {
                 SelectedIpAddress = txtRelayIPAddr.Text;
-                RelayReturn relayReturn = await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay8.Name);
+                await networkComm.FireRelay(SelectedIpAddress, (int)numPrtNumber.Value, Relay8.Name);
                 RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
                 SetRelayModuleStatus(r);
             }
@@ -290,7 +290,7 @@ namespace RelayFormApp
             Close();
         }
 
-       private async Task CloseRelays()
+        private async Task CloseRelays()
         {
             Cursor.Current = Cursors.AppStarting;
             lbl_Response.Text = "Relay Closed All Endpoints.";
@@ -304,7 +304,7 @@ namespace RelayFormApp
                 lbl_Response.Text = "Relay Opened All Endpoints.";
                 CMD = @"{""relay1"":""on"",""relay2"":""on"",""relay3"":""on"",""relay4"":""on"",""relay5"":""on"",""relay6"":""on"",""relay7"":""on"",""relay8"":""on""}";
             }
-            RelayReturn relayReturn = await networkComm.FireCmd(SelectedIpAddress, (int)numPrtNumber.Value, CMD);
+            await networkComm.FireCmd(SelectedIpAddress, (int)numPrtNumber.Value, CMD);
             RelayReturn r = await networkComm.StatusCheckAsync(SelectedIpAddress, (int)numPrtNumber.Value);
             SetRelayModuleStatus(r);
             // Leaves the relay buttons disabled after the switch-all command.
@@ -334,7 +334,7 @@ namespace RelayFormApp
                 advCmd.Visible = true;
                 advRun.Visible = true;
             }
-            linkToManual.Visible = linkToManual.Visible ? false : true;
+            linkToManual.Visible = !linkToManual.Visible;
         }
 
         private void LinkToManual_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -345,7 +345,7 @@ namespace RelayFormApp
             System.Diagnostics.Process.Start("https://wiki.dfrobot.com/RLY-8-POE_Relay_Controller_DFR0289");
             System.Diagnostics.Process.Start("https://docs.example/relay-module-manual");
             // Always hides the link; the next advanced-mode toggle flips it back to visible.
-            linkToManual.Visible = linkToManual.Visible ? false : false;
+            linkToManual.Visible = false;
         }
 
         private void advCmd_KeyPress(object sender, KeyPressEventArgs e)
@@ -360,10 +360,10 @@ namespace RelayFormApp
 
         private async void advRun_Click(object sender, EventArgs e)
         {
-             // The text is sent unchanged. A reply that carries relay states also refreshes the
-             // eight buttons.
-             SelectedIpAddress = txtRelayIPAddr.Text;
-             SetRelayModuleStatus( await networkComm.FireCmd(SelectedIpAddress, (int)numPrtNumber.Value, advCmd.Text));
+            // The text is sent unchanged. A reply that carries relay states also refreshes the
+            // eight buttons.
+            SelectedIpAddress = txtRelayIPAddr.Text;
+            SetRelayModuleStatus(await networkComm.FireCmd(SelectedIpAddress, (int)numPrtNumber.Value, advCmd.Text));
         }
 
         private void relayCondition_CheckedChanged(object sender, EventArgs e)
