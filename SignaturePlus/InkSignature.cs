@@ -219,8 +219,8 @@ namespace SignaturePlus
         /// </summary>
         public static void TestInkOverlay()
         {
-           InkOverlay inkOverLay = new InkOverlay();
-            inkOverLay.Dispose();
+            InkOverlay inkOverlay = new InkOverlay();
+            inkOverlay.Dispose();
         }
 
         /// <summary>
