@@ -122,10 +122,10 @@ namespace EBInstaller
         {
             try
             {
-                var rccEventHandler = TrialButtonClicked;
+                var handler = TrialButtonClicked;
                 var cancelArgs = new CancelEventArgs(false);
-                if (rccEventHandler != null)
-                    rccEventHandler(this, cancelArgs);
+                if (handler != null)
+                    handler(this, cancelArgs);
 
                 if (cancelArgs.Cancel)
                     return;
@@ -153,10 +153,10 @@ namespace EBInstaller
         {
             try
             {
-                var rccEventHandler = ActivateButtonClicked;
+                var handler = ActivateButtonClicked;
                 var cancelArgs = new CancelEventArgs(false);
-                if (rccEventHandler != null)
-                    rccEventHandler(this, cancelArgs);
+                if (handler != null)
+                    handler(this, cancelArgs);
 
                 if (cancelArgs.Cancel)
                     return;
