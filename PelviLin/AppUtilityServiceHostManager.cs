@@ -6,7 +6,7 @@ namespace PelviLin
 {
     public class AppUtilityServiceHostManager
     {
-        private ServiceHost appUtilityHostService;
+        private ServiceHost appUtilityServiceHost;
         private AppUtilityService appUtilityService;
 
         public string HostName { get; set; }
@@ -23,13 +23,13 @@ namespace PelviLin
                     appUtilityService.ActivateAppReceived += AppUtilityService_ActivateAppReceived;
                 }
 
-                if (appUtilityHostService == null)
+                if (appUtilityServiceHost == null)
                 {
-                    appUtilityHostService = new ServiceHost(appUtilityService,
+                    appUtilityServiceHost = new ServiceHost(appUtilityService,
                         new Uri(AppUtilityService.BaseNetPipeServiceAddress + (!string.IsNullOrWhiteSpace(HostName) ? @"/" + HostName : "")));
                 }
 
-                return appUtilityHostService;
+                return appUtilityServiceHost;
             }
         }
 
@@ -79,8 +79,8 @@ namespace PelviLin
         {
             // Dropping the host lets the next Open build a new ServiceHost, since a closed host
             // cannot be reopened.
-            appUtilityHostService?.Close();
-            appUtilityHostService = null;
+            appUtilityServiceHost?.Close();
+            appUtilityServiceHost = null;
         }
     }
 }

@@ -40,17 +40,17 @@ namespace Tests
             Assert.False(manager.RaiseActivateAppCallback("app"));
 
             manager.Open();
-            var first = TestHelpers.Get<ServiceHost>(manager, "appUtilityHostService");
+            var first = TestHelpers.Get<ServiceHost>(manager, "appUtilityServiceHost");
             Assert.Equal(CommunicationState.Opened, first.State);
             Assert.Equal("net.pipe://localhost/AppUtilityService/Tests", first.BaseAddresses[0].ToString());
             manager.Open();
-            Assert.Same(first, TestHelpers.Get<ServiceHost>(manager, "appUtilityHostService"));
+            Assert.Same(first, TestHelpers.Get<ServiceHost>(manager, "appUtilityServiceHost"));
             Assert.False(manager.RaiseActivateAppCallback("app"));
 
             manager.Close();
             Assert.Equal(CommunicationState.Closed, first.State);
             manager.Open();
-            var second = TestHelpers.Get<ServiceHost>(manager, "appUtilityHostService");
+            var second = TestHelpers.Get<ServiceHost>(manager, "appUtilityServiceHost");
             Assert.NotSame(first, second);
             Assert.Equal(CommunicationState.Opened, second.State);
             manager.Close();
